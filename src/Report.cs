@@ -1,8 +1,11 @@
+extern alias MigraDocPort;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocPort::MigraDocCore.DocumentObjectModel;
+using MigraDocPort::MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes;
+using MigraDoc = MigraDocPort::MigraDocCore;
 using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
@@ -244,9 +247,9 @@ namespace OCalcProReporting
                         lZGC.Height = 1000/2;
 
                         lZGC.AxisChange();
-                        Image lImage = lZGC.ImageRender();
-                        // The chart reaches MigraDoc through a file, because AddImage takes a
-                        // path.
+                        Image lImage = lZGC.GetImage();
+                        // The chart reaches MigraDoc through a file, which AddImage reads as an
+                        // image source.
                         String lTempFilePath = Path.GetTempFileName() + ".jpg";
                         lImage.Save(lTempFilePath);
 
@@ -270,7 +273,9 @@ namespace OCalcProReporting
                             // tall, so a 640×500 render comes out about 6.24 in wide.
                             Double lH = lW * 3 / 4;
 
-                            MigraDoc.DocumentObjectModel.Shapes.Image lImage2C = lParagraph.AddImage(lTempFilePath);
+                            // The image source reads files through ImageSharp unless the host set its own.
+                            if (ImageSource.ImageSourceImpl == null) { ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>(); }
+                            MigraDoc.DocumentObjectModel.Shapes.Image lImage2C = lParagraph.AddImage(ImageSource.FromFile(lTempFilePath));
                             lParagraph.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
                             lImage2C.Height = new Unit(lH, UnitType.Inch);
@@ -566,8 +571,8 @@ namespace OCalcProReporting
         private String AddEllipses(String sInputString, MigraDoc.DocumentObjectModel.Font textFont, Double cellWidth)
         {
             String sOutputString = String.Empty;
-            MigraDoc.DocumentObjectModel.TextMeasurement textMeasurement = new MigraDoc.DocumentObjectModel.TextMeasurement(textFont);
-            SizeF lSize = textMeasurement.MeasureString(sInputString, UnitType.Inch);
+            MigraDoc.DocumentObjectModel.TextMeasurement textMeasurement = new MigraDoc.DocumentObjectModel.TextMeasurement(PdfSharpCore.Drawing.XGraphics.CreateMeasureContext(new PdfSharpCore.Drawing.XSize(1, 1), PdfSharpCore.Drawing.XGraphicsUnit.Point, PdfSharpCore.Drawing.XPageDirection.Downwards), textFont);
+            PdfSharpCore.Drawing.XSize lSize = textMeasurement.MeasureString(sInputString, UnitType.Inch);
             // If the text already fits, it is returned unchanged.
             if (cellWidth <= lSize.Width)
             {
