@@ -75,7 +75,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CellRules_LongNumbersTurnScientificAndWideCellsMergeRight()
+        public void LongNumbersTurnScientificAndWideCellsMergeRight()
         {
             PPLGridModel.Attribute.UnitsConvention = PPLGridModel.Attribute.UNITS_CONVENTION.IMPERIAL;
             PPLPole lPole = new PPLPole();
