@@ -30,7 +30,7 @@ namespace Tests
         public void ListsTheLoadsHighestFirstInImperialUnitsWithTheChartAfterTheTable()
         {
             PPLGridModel.Attribute.UnitsConvention = PPLGridModel.Attribute.UNITS_CONVENTION.IMPERIAL;
-            Document lDocument = RunReport(SamplePole(), 30);
+            Document lDocument = RunReport(new Report(), SamplePole(), 30);
 
             List<String[]> lRows = TableRows(lDocument);
             Assert.Equal(new[] { "LoadCase ", "Heavy Loading" }, lRows[0]);
@@ -53,7 +53,7 @@ namespace Tests
             PPLGridModel.Attribute.UnitsConvention = PPLGridModel.Attribute.UNITS_CONVENTION.METRIC;
             try
             {
-                List<String[]> lRows = TableRows(RunReport(SamplePole(), 30));
+                List<String[]> lRows = TableRows(RunReport(new Report(), SamplePole(), 30));
                 Assert.Equal(new[] { "Load Height (M)", "Force Perpendicular to Wind (N)", "Force Parallel to Wind (N)", "Force Vertical (N)" }, lRows[3]);
                 Assert.Equal(new[] { "10.67", "444.82", "770.45", "533.79" }, lRows[4]);
                 Assert.Equal(new[] { "6.1", "222.41", "385.23", "0" }, lRows[5]);
@@ -65,13 +65,11 @@ namespace Tests
         public void ResetDropsTheReportAndShowReportIsRejected()
         {
             Report lReport = new Report();
-            PPLMain lPPLMain = LoadedMain(SamplePole(), 0);
-            lReport.CreateReport(lPPLMain, new List<FileInfo> { new FileInfo(lPPLMain.ReportingLoadedPolePath) });
-            lReport.AddPole(lPPLMain.GetPole(), "Pole 7");
+            RunReport(lReport, SamplePole(), 0);
             lReport.Reset();
 
             Assert.Null(lReport.GetReport());
-            Assert.Throws<NotImplementedException>(() => lReport.ShowReport(lPPLMain, lPPLMain.GetPole()));
+            Assert.Throws<NotImplementedException>(() => lReport.ShowReport(new PPLMain(), SamplePole()));
         }
 
         [Fact]
@@ -81,13 +79,13 @@ namespace Tests
             PPLPole lPole = new PPLPole();
             lPole.Children.Add(Element("Heavy", 240, 123456.789, 0, -123456.789));
             lPole.Children.Add(Element("Eight characters", 120, 12345.67, 0, 0));
-            Document lDocument = RunReport(lPole, 0);
+            Document lDocument = RunReport(new Report(), lPole, 0);
 
             List<String[]> lRows = TableRows(lDocument);
             Assert.Equal(new[] { "20", "0", "1.23e+5", "-1.2e+5" }, lRows[4]);
             Assert.Equal(new[] { "10", "0", "12345.67", "0" }, lRows[5]);
 
-            Table lTable = lDocument.LastSection.Elements.Cast<DocumentObject>().OfType<Table>().Single();
+            Table lTable = ReportTable(lDocument);
             Assert.Equal(2, lTable.Rows[0].Cells[1].MergeRight);
             Assert.Equal(0, lTable.Rows[3].Cells[1].MergeRight);
         }
@@ -116,7 +114,7 @@ namespace Tests
             lElement.cLoad.ForceVertical = pForceVertical;
             return (lElement);
         }
-        private static PPLMain LoadedMain(PPLPole pPole, double pWindAngleDegrees)
+        private static Document RunReport(ReportTemplate pReport, PPLPole pPole, double pWindAngleDegrees)
         {
             PPLMain lPPLMain = new PPLMain();
             lPPLMain.cPole = pPole;
@@ -125,22 +123,18 @@ namespace Tests
             lPPLMain.CurrentPoleLoadInfo.cLAC.cEnvironment.cName = "Heavy Loading";
             lPPLMain.CurrentPoleLoadInfo.cLAC.cWindPressure = 4;
             lPPLMain.CurrentPoleLoadInfo.cLAC.cWindAngle = pWindAngleDegrees * Math.PI / 180;
-            return (lPPLMain);
+
+            pReport.CreateReport(lPPLMain, new List<FileInfo> { new FileInfo(lPPLMain.ReportingLoadedPolePath) });
+            pReport.AddPole(lPPLMain.GetPole(), "Pole 7");
+            return (pReport.GetReport());
         }
-        private static Document RunReport(PPLPole pPole, double pWindAngleDegrees)
-        {
-            ReportTemplate lReport = new Report();
-            PPLMain lPPLMain = LoadedMain(pPole, pWindAngleDegrees);
-            lReport.CreateReport(lPPLMain, new List<FileInfo> { new FileInfo(lPPLMain.ReportingLoadedPolePath) });
-            lReport.AddPole(lPPLMain.GetPole(), "Pole 7");
-            return (lReport.GetReport());
-        }
+        private static Table ReportTable(Document pDocument) { return (pDocument.LastSection.Elements.Cast<DocumentObject>().OfType<Table>().Single()); }
         /// <summary>
         /// The text of each filled cell of the report's table, row by row.
         /// </summary>
         private static List<String[]> TableRows(Document pDocument)
         {
-            Table lTable = pDocument.LastSection.Elements.Cast<DocumentObject>().OfType<Table>().Single();
+            Table lTable = ReportTable(pDocument);
             List<String[]> lRows = new List<String[]>();
             for (int i = 0; i < lTable.Rows.Count; i++)
             {
