@@ -248,10 +248,12 @@ namespace OCalcProReporting
 
                         lZGC.AxisChange();
                         Image lImage = lZGC.GetImage();
-                        // The chart reaches MigraDoc through a file, which AddImage reads as an
-                        // image source.
-                        String lTempFilePath = Path.GetTempFileName() + ".jpg";
+                        // The chart reaches MigraDoc through a file, which AddImage reads at once as an
+                        // image source; the file and the empty one that named it are deleted after.
+                        String lTempFileName = Path.GetTempFileName();
+                        String lTempFilePath = lTempFileName + ".jpg";
                         lImage.Save(lTempFilePath);
+                        lImage.Dispose();
 
                         try
                         {
@@ -281,6 +283,7 @@ namespace OCalcProReporting
                             lImage2C.Height = new Unit(lH, UnitType.Inch);
                         }
                         catch {}
+                        finally { File.Delete(lTempFilePath); File.Delete(lTempFileName); }
                     }
                 finally
                     {

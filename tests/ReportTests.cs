@@ -30,6 +30,7 @@ namespace Tests
         public void ListsTheLoadsHighestFirstInImperialUnitsWithTheChartAfterTheTable()
         {
             PPLGridModel.Attribute.UnitsConvention = PPLGridModel.Attribute.UNITS_CONVENTION.IMPERIAL;
+            String[] lTempFiles = Directory.GetFiles(Path.GetTempPath(), "tmp*");
             Document lDocument = RunReport(new Report(), SamplePole(), 30);
 
             List<String[]> lRows = TableRows(lDocument);
@@ -44,7 +45,10 @@ namespace Tests
 
             List<DocumentObject> lElements = lDocument.LastSection.Elements.Cast<DocumentObject>().ToList();
             Paragraph lChart = (Paragraph)lElements[lElements.FindIndex(lElement => lElement is Table) + 1];
-            Assert.Contains(lChart.Elements.Cast<DocumentObject>(), lElement => lElement is MigraDocCore.DocumentObjectModel.Shapes.Image);
+            MigraDocCore.DocumentObjectModel.Shapes.Image lImage = lChart.Elements.Cast<DocumentObject>().OfType<MigraDocCore.DocumentObjectModel.Shapes.Image>().Single();
+            // The chart's temp files are gone once the pole is added, and its image still reads.
+            Assert.Empty(Directory.GetFiles(Path.GetTempPath(), "tmp*").Except(lTempFiles));
+            Assert.Equal(640, lImage.Source.Width);
         }
 
         [Fact]
