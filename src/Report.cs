@@ -224,22 +224,22 @@ namespace OCalcProReporting
                         lPane.XAxis.MinorGrid.IsVisible = false;
                         lPane.YAxis.MinorGrid.IsVisible = false;
 
-                        ZedGraph.PointPairList lListHorizAngle = new ZedGraph.PointPairList();
+                        ZedGraph.PointPairList lListAttachmentPoints = new ZedGraph.PointPairList();
 
-                        ZedGraph.PointPair lPairHorizAngle;
+                        ZedGraph.PointPair lPairAttachmentPoint;
                         foreach (ForceSummary lFS in lForceList)
                         {
                             if (PPLGridModel.Attribute.UnitsConvention == PPLGridModel.Attribute.UNITS_CONVENTION.METRIC)
-                            { lPairHorizAngle = new ZedGraph.PointPair(0, PPLGridModel.Attribute.InchesToMeters(lFS.cHeightOfForceApplicationAboveGLinInches)); }
-                            else { lPairHorizAngle = new ZedGraph.PointPair(0, PPLGridModel.Attribute.InchesToFeet(lFS.cHeightOfForceApplicationAboveGLinInches)); }
-                            lListHorizAngle.Add(lPairHorizAngle);
+                            { lPairAttachmentPoint = new ZedGraph.PointPair(0, PPLGridModel.Attribute.InchesToMeters(lFS.cHeightOfForceApplicationAboveGLinInches)); }
+                            else { lPairAttachmentPoint = new ZedGraph.PointPair(0, PPLGridModel.Attribute.InchesToFeet(lFS.cHeightOfForceApplicationAboveGLinInches)); }
+                            lListAttachmentPoints.Add(lPairAttachmentPoint);
                         }
                         // This point is added after the descending heights, so the line runs from
                         // the lowest attachment down to ground level at (0,0).
-                        lListHorizAngle.Add(0, 0);
+                        lListAttachmentPoints.Add(0, 0);
 
-                        ZedGraph.LineItem myCurve3 = lPane.AddCurve("Attachment Points", lListHorizAngle, System.Drawing.Color.Blue, ZedGraph.SymbolType.Star);
-                        myCurve3.Line.Width = 2F;
+                        ZedGraph.LineItem lCurve = lPane.AddCurve("Attachment Points", lListAttachmentPoints, System.Drawing.Color.Blue, ZedGraph.SymbolType.Star);
+                        lCurve.Line.Width = 2F;
 
                         // Renders at 640×500 pixels; the printed size is set separately from the
                         // page width.
@@ -262,10 +262,10 @@ namespace OCalcProReporting
                             Double lHeight = 0;
                             // The size is read only so the file handle is released; lWidth and
                             // lHeight are not used further.
-                            using (Image lImage2 = PPL_CorvusImageViewer.CorvusBitmap.FromFile(lTempFilePath))
+                            using (Image lSavedImage = PPL_CorvusImageViewer.CorvusBitmap.FromFile(lTempFilePath))
                             {
-                                lWidth = lImage2.Width;
-                                lHeight = lImage2.Height;
+                                lWidth = lSavedImage.Width;
+                                lHeight = lSavedImage.Height;
                             }
                             MigraDoc.DocumentObjectModel.Section lSection = cDocument.LastSection;
                             MigraDoc.DocumentObjectModel.Paragraph lParagraph = lSection.LastParagraph;
@@ -277,10 +277,10 @@ namespace OCalcProReporting
 
                             // The image source reads files through ImageSharp unless the host set its own.
                             if (ImageSource.ImageSourceImpl == null) { ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>(); }
-                            MigraDoc.DocumentObjectModel.Shapes.Image lImage2C = lParagraph.AddImage(ImageSource.FromFile(lTempFilePath));
+                            MigraDoc.DocumentObjectModel.Shapes.Image lDocumentImage = lParagraph.AddImage(ImageSource.FromFile(lTempFilePath));
                             lParagraph.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Center;
 
-                            lImage2C.Height = new Unit(lH, UnitType.Inch);
+                            lDocumentImage.Height = new Unit(lH, UnitType.Inch);
                         }
                         catch {}
                         finally { File.Delete(lTempFilePath); File.Delete(lTempFileName); }
