@@ -124,21 +124,21 @@ namespace OCalcProReporting
             ReportItems.ReportParameters lParms = lReportItems.cReportParameters;
 
               // Each label takes one column and its value is merged across the other three.
-              CellDefinition[] lRow1 = {
+              CellDefinition[] lLoadCaseRow = {
                                   Cell("LoadCase ", JustifyRight),
                                   Cell(cPPLMain.CurrentPoleLoadInfo.cLAC.cEnvironment.DisplayedName(PPLElement.DISPLAY_NAME_MODE.COMBINED), 3, Yellow, JustifyLeft)
-                              }; AddRow(lRow1);
+                              }; AddRow(lLoadCaseRow);
 
-                CellDefinition[] lRow3 = {
+                CellDefinition[] lWindPressureRow = {
                                   Cell("Wind Pressure (" + lParms.Units_Press_Large + ")  ", JustifyRight),
-                                  Cell((lParms.Pole_Wind_Pressure).ToString("0.00"), 3, Yellow, JustifyLeft)}; AddRow(lRow3);
+                                  Cell((lParms.Pole_Wind_Pressure).ToString("0.00"), 3, Yellow, JustifyLeft)}; AddRow(lWindPressureRow);
 
                 // The wind angle is in radians. It is shown in degrees and used directly for the
                 // force projections below.
                 double lAng = cPPLMain.CurrentPoleLoadInfo.cLAC.cWindAngle;
-                CellDefinition[] lRow4 = {
+                CellDefinition[] lWindAngleRow = {
                                   Cell("Wind Angle (degrees) ", JustifyRight),
-                                  Cell((PPLGridModel.Attribute.RadiansToDegrees(lAng)).ToString("0.##"), 3, Yellow, JustifyLeft)}; AddRow(lRow4);
+                                  Cell((PPLGridModel.Attribute.RadiansToDegrees(lAng)).ToString("0.##"), 3, Yellow, JustifyLeft)}; AddRow(lWindAngleRow);
 
                 if (PPLGridModel.Attribute.UnitsConvention == PPLGridModel.Attribute.UNITS_CONVENTION.METRIC)
                 {
