@@ -72,8 +72,7 @@ namespace OCalcProReporting
             cDocument.DefaultPageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Portrait;
             cDocument.LastSection.PageSetup.Orientation = MigraDoc.DocumentObjectModel.Orientation.Portrait;
 
-            MigraDoc.DocumentObjectModel.Paragraph lParagraph = null;
-            lParagraph = lSection.AddParagraph("\n");
+            MigraDoc.DocumentObjectModel.Paragraph lParagraph = lSection.AddParagraph("\n");
             lParagraph.Format.Borders.Top.Color = MigraDoc.DocumentObjectModel.Colors.Blue;
             lParagraph.Format.Borders.Top.Width = new MigraDoc.DocumentObjectModel.Unit(0.025, MigraDoc.DocumentObjectModel.UnitType.Inch);
         }
@@ -269,11 +268,10 @@ namespace OCalcProReporting
                             }
                             MigraDoc.DocumentObjectModel.Section lSection = cDocument.LastSection;
                             MigraDoc.DocumentObjectModel.Paragraph lParagraph = lSection.LastParagraph;
-                            Double lW = ReportFont.cPageWidth;
                             // The image height is fixed at 3/4 of the page width, and MigraDoc
                             // scales the width to match. For example, 6.5 in × 3 / 4 = 4.875 in
                             // tall, so a 640×500 render comes out about 6.24 in wide.
-                            Double lH = lW * 3 / 4;
+                            Double lH = ReportFont.cPageWidth * 3 / 4;
 
                             // The image source reads files through ImageSharp unless the host set its own.
                             if (ImageSource.ImageSourceImpl == null) { ImageSource.ImageSourceImpl = new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>(); }
@@ -312,7 +310,7 @@ namespace OCalcProReporting
         /// Three non-breaking spaces per level, so the leading space is not collapsed in the
         /// document. For example, level 2 gives 6.
         /// </summary>
-        private String Indent() { return (new String('\u00A0', (int)cIndentStore * 3)); }
+        private String Indent() { return (new String('\u00A0', cIndentStore * 3)); }
         private void GetNotes(PPLElement pElem, List<PPLNotes> pNotes)
         {
             if (pElem is PPLNotes) { pNotes.Add(pElem as PPLNotes); }
